@@ -1,4 +1,3 @@
-using PE2;
 using Xunit;
 
 namespace PE2Test.Tests
