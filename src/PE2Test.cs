@@ -161,10 +161,9 @@ namespace PE2
                 Console.WriteLine(e.Message);
                 throw;
             }
-            var mark = score;
             Console.WriteLine(Utility.Rows.ToStringTable<FunctionCallData>());
             // The mark is zero-padded to three digits, e.g. 7 prints as MARK<007>.
-            Console.WriteLine("MARK<{0:D3}>", mark);
+            Console.WriteLine("MARK<{0:D3}>", score);
         }
         private static void FillData()
         {
