@@ -57,7 +57,7 @@ namespace PE2
                 var resultDLL = binStringToDecimal(argDLL);
                 var resultIntern = binStringToDecimal_internal(argIntern);
                 bool result = resultDLL == resultIntern;
-                var b =
+                var row =
                   new FunctionCallData
                   {
                       FunctionCall = string.Format("binStringToDecimal(\"{0}\")", arg),
@@ -66,7 +66,7 @@ namespace PE2
                       Match = result,
                       Unmodified = arg.SequenceEqual(argDLL)
                   };
-                Utility.Rows.Add(b);
+                Utility.Rows.Add(row);
                 // A point is scored only when the two results agree, so the auto mark equals the
                 // number of matching calls, at most 100.
                 score += result ? 1 : 0;
@@ -100,7 +100,7 @@ namespace PE2
                 var resultDLL = hexStringToDecimal(argDLL);
                 var resultIntern = hexStringToDecimal_internal(argIntern);
                 bool result = resultDLL == resultIntern;
-                var b =
+                var row =
                   new FunctionCallData
                   {
                       FunctionCall = string.Format("hexStringToDecimal(\"{0}\")", arg),
@@ -109,7 +109,7 @@ namespace PE2
                       Match = result,
                       Unmodified = arg.SequenceEqual(argDLL)
                   };
-                Utility.Rows.Add(b);
+                Utility.Rows.Add(row);
                 score += result ? 1 : 0;
             }
             catch (Exception e)
